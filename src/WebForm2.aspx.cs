@@ -78,7 +78,7 @@ namespace TEST4
                     || tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim() == "92"
                     || tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim() == "93"
                     || tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim() == "99")
-                { RList_No = ""; }
+                { RList_No = "0"; }
                 else { RList_No = COU(tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim()); }
 
 

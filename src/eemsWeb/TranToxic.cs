@@ -9,7 +9,13 @@ namespace TEST4.eemsWeb {
 
     /// <remarks/>
     public TranToxic() {
-      this.Url = "http://toxics-gov.example/eipws/trantoxic.asmx";
+      string urlSetting = System.Configuration.ConfigurationSettings.AppSettings["TEST4.eemsWeb.TranToxic"];
+      if ((urlSetting != null)) {
+        this.Url = urlSetting;
+      }
+      else {
+        this.Url = "http://toxics-gov.example/eipws/trantoxic.asmx";
+      }
     }
 
     /// <remarks/>

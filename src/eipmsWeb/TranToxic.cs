@@ -9,7 +9,13 @@ namespace TEST4.eipmsWeb {
 
     /// <remarks/>
     public TranToxic() {
-      this.Url = "http://vendor-portal.example/eipws/trantoxic.asmx";
+      string urlSetting = System.Configuration.ConfigurationSettings.AppSettings["TEST4.eipmsWeb.TranToxic"];
+      if ((urlSetting != null)) {
+        this.Url = urlSetting;
+      }
+      else {
+        this.Url = "http://vendor-portal.example/eipws/trantoxic.asmx";
+      }
     }
 
     /// <remarks/>
