@@ -9,7 +9,6 @@ root=$(pwd)
 mkdir -p run
 dotnet build -v q -nologo src/TEST4.csproj >run/build.log
 dotnet build -v q -nologo stubs/SqlServer/SqlServer.csproj >>run/build.log
-export MONO_IOMAP=all
 pids=()
 stop() { trap - INT TERM EXIT; kill "${pids[@]}" 2>/dev/null; wait; }
 trap stop INT TERM EXIT
