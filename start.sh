@@ -7,8 +7,8 @@ set -e
 cd "$(dirname "$0")"
 root=$(pwd)
 mkdir -p run
-dotnet build -v q -nologo src/TEST4.csproj >run/build.log
-dotnet build -v q -nologo stubs/SqlServer/SqlServer.csproj >>run/build.log
+{ dotnet build -v q -nologo src/TEST4.csproj && dotnet build -v q -nologo stubs/SqlServer/SqlServer.csproj; } >run/build.log ||
+    { cat run/build.log; exit 1; }
 pids=()
 stop() { trap - INT TERM EXIT; kill "${pids[@]}" 2>/dev/null; wait; }
 trap stop INT TERM EXIT
