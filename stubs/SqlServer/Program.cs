@@ -97,19 +97,12 @@ sealed class Tds(TcpClient client, string file)
         int headers = BitConverter.ToInt32(message, 0);              // ALL_HEADERS, then the SQL text
         string text = Encoding.Unicode.GetString(message, headers, message.Length - headers);
         var results = new List<Result>();
-        try
-        {
-            sql.Run(text, results.Add);
-        }
-        catch (SqlError e)
-        {
-            foreach (var result in results) Write(result, more: true);
-            Error(e.Number, e.Message);
-            Send();
-            return;
-        }
-        for (int i = 0; i < results.Count; i++) Write(results[i], more: i < results.Count - 1);
-        if (results.Count == 0) Done(0, 0, 0);
+        SqlError failure = null;
+        try { sql.Run(text, results.Add); }
+        catch (SqlError e) { failure = e; }
+        for (int i = 0; i < results.Count; i++) Write(results[i], more: failure != null || i < results.Count - 1);
+        if (failure != null) Error(failure.Number, failure.Message);
+        else if (results.Count == 0) Done(0, 0, 0);
         Send();
     }
 

@@ -78,13 +78,7 @@ public sealed class Site : IDisposable
         ds.WriteXml(Path.Combine(dir, name), XmlWriteMode.WriteSchema);
     }
 
-    public async Task<string> Get(string path)
-    {
-        var response = await Http.GetAsync(Base + path);
-        string body = await response.Content.ReadAsStringAsync();
-        Assert.True(response.StatusCode == HttpStatusCode.OK, body);
-        return body;
-    }
+    public async Task<string> Get(string path) => await Read(await Http.GetAsync(Base + path));
 
     /// <summary>Posts a page back as a browser does when a button is clicked, with its hidden fields and boxes.</summary>
     public Task<HttpResponseMessage> Send(string page, string button, params (string, string)[] fields)
