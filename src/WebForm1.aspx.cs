@@ -121,6 +121,8 @@ namespace TEST4
 			}
 			else if(DataST!="" && DataET=="") 
 				DataET=DateTime.Today.ToString();
+			else if(DataST=="")
+				DataST="9/1/2007";
 
 			DataSet ds= ws.TranDataByDate("YOUR_ACCOUNT_ID","YOUR_PASSWORD",DateTime.Parse(DataST),DateTime.Parse(DataET),out EEMSStrMsg);
 				string Name=this.DropDownList2.SelectedValue.ToString().Trim();
@@ -171,6 +173,8 @@ namespace TEST4
 			}
 			else if(DataST_1!="" && DataET_1=="")
 				DataET_1=DateTime.Today.ToString();
+			else if(DataST_1=="")
+				DataST_1=DateTime.Today.ToString();
 			saveAudit1(DataST_1,DataET_1);
 		}
 
@@ -347,7 +351,6 @@ namespace TEST4
 									State010="2";
 									break;
 								case 3:		//八大行業
-									if(ANewState010!="") LastState010=LastState010+",";
 									LastState010=LastState010+"8";
 									break;	
 								case 4:
@@ -369,18 +372,19 @@ namespace TEST4
 							ANewState010=ANewState010+State010;
 						}
 					}
+					if(ANewState010!="" && LastState010!="") LastState010=","+LastState010;
 					State010=ANewState010+LastState010;//將八大行業的數字，接在後面
 					
 					//稽查日期
 					string ANewDate=ds.Tables[table].Rows[E]["inspection_datetime_s"].ToString().Trim();
 					if(ANewDate!="") 
-						ANewDate = RDate(DateTime.Parse(ANewDate).ToShortDateString(),"2");
+						ANewDate = RDate(ANewDate,"2");
 
 					//檢測放棄情形
 					string Check_Sign="";
-					if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() != "")
+					if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() == "1") Check_Sign="3";
+					else if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() != "")
 						Check_Sign="1";
-					else if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() == "1") Check_Sign="3";
 					else Check_Sign="2";
 
 					//發現違法人員
@@ -458,6 +462,7 @@ namespace TEST4
 					string[] ANewState0401={"",""};
 					for (int inx=1;inx<3;inx++)
 					{
+						ANewDo="";
 						State=ds.Tables[table].Rows[E]["state0401_"+inx+""].ToString().Trim();
 						State0402=ds.Tables[table].Rows[E]["state0402_"+inx+""].ToString().Trim();
 						if(State=="True")
@@ -522,7 +527,7 @@ namespace TEST4
 					for (int inx=0;inx<3;inx++)
 					{
 						ANewpseron[inx]=ds.Tables[table].Rows[E]["public0"+(inx+1)+""].ToString().Trim();
-						if(inx!=0 && ANewpseron[inx]=="True")
+						if(strpseron!="" && ANewpseron[inx]=="True")
 							strpseron=strpseron+","+(inx+1);
 						else if(ANewpseron[inx]=="True")
 							strpseron=(inx+1).ToString().Trim();
@@ -797,10 +802,13 @@ namespace TEST4
 					Label1.Text+=Server.HtmlEncode(str_CtrList)+"<BR><BR>";
 					//將資料新增至App DataBase中
 					cn_APP.Open();
-					dbCmd.Connection=(SqlConnection)cn_APP;
-					dbCmd.CommandText=(string)str_CtrList;
-					dbCmd.ExecuteNonQuery();
-					cn_APP.Close();
+					try
+					{
+						dbCmd.Connection=(SqlConnection)cn_APP;
+						dbCmd.CommandText=(string)str_CtrList;
+						dbCmd.ExecuteNonQuery();
+					}
+					finally { cn_APP.Close(); }
 				}
 			} //eemsWeb資料筆數
 		}//function
@@ -833,6 +841,8 @@ namespace TEST4
 			}
 			else if(DataST_1!="" && DataET_1=="") 
 				DataET_1=DateTime.Today.ToString();
+			else if(DataST_1=="")
+				DataST_1="7/1/2007";
 			savePunish1(DataST_1,DataET_1);
 		}
 
@@ -989,9 +999,9 @@ namespace TEST4
 					string AddoptDate=RDate(ds.Tables[table].Rows[E]["penalty_build_date"].ToString().Trim(),"3");
 					//檢測放棄情形
 					string CheckMonitors="";
-					if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() != "") 
+					if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() == "1") CheckMonitors="3";
+					else if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() != "") 
 						CheckMonitors="1";
-					else if(ds.Tables[table].Rows[E]["control_id"].ToString().Trim() == "1") CheckMonitors="3";
 					else CheckMonitors="2";
 
 					#endregion
@@ -1015,7 +1025,7 @@ namespace TEST4
 							string[] ArrayLaw=ENewState0602.Split("第"[0]);
 							if(ArrayLaw.Length>1)
 							{
-								ENewState0602=ArrayLaw[1];
+								ENewState0602=string.Join("",ArrayLaw,1,ArrayLaw.Length-1);
 								for(int kj2=0;kj2<=2;kj2++)
 								{
 									Lawref=ENewState0602.IndexOf(strCheck[kj2]);
@@ -1134,10 +1144,13 @@ namespace TEST4
 					Label1.Text+=Server.HtmlEncode(str_PunList)+"<BR>";
 					//將資料新增至App DataBase中
 					cn_APP.Open();
-					dbCmd.Connection=(SqlConnection)cn_APP;
-					dbCmd.CommandText=(string)str_PunList;
-					dbCmd.ExecuteNonQuery();
-					cn_APP.Close();
+					try
+					{
+						dbCmd.Connection=(SqlConnection)cn_APP;
+						dbCmd.CommandText=(string)str_PunList;
+						dbCmd.ExecuteNonQuery();
+					}
+					finally { cn_APP.Close(); }
 				}
 			}//eemsWeb資料筆數
 		}//function
@@ -1299,6 +1312,8 @@ namespace TEST4
 			}
 			else if(DataST!="" && DataET=="") 
 				DataET=DateTime.Today.ToString();
+			else if(DataST=="")
+				DataST="7/1/2007";
 			DataSet ds= ws2.TranDataByDate("YOUR_ACCOUNT_ID","YOUR_PASSWORD",DateTime.Parse(DataST),DateTime.Parse(DataET),out EmsStrMsg);
 				this.DataGrid1.DataSource =ds.Tables["Toxic"];                 
 				this.DataGrid1.DataBind();
@@ -1321,6 +1336,8 @@ namespace TEST4
 			}
 			else if(DataST_1!="" && DataET_1=="") 
 				DataET_1=DateTime.Today.ToString();
+			else if(DataST_1=="")
+				DataST_1="7/1/2007";
 			saveCriminate(DataST_1,DataET_1);
 			
 		}
@@ -1418,10 +1435,7 @@ namespace TEST4
 					}
 					dr.Close();	
 
-					if(EStrD=="")
-					{
-						EStrD="\tInsert Criminate ("+ColName+")Values("+ColContent+")";
-					}
+					EStrD+="\tInsert Criminate ("+ColName+")Values("+ColContent+")";
 					
 
 

@@ -182,7 +182,6 @@ namespace TEST4
                                 case 2:
                                     State013 = "2"; break;
                                 case 3:
-                                    if (SqlString8 != "") String1 += ",";
                                     String1 += "8"; break;
                                 case 4:
                                     State013 = "3"; break;
@@ -197,18 +196,19 @@ namespace TEST4
                             }
                             SqlString8 += State013;
                         }
+                    if (SqlString8 != "" && String1 != "") String1 = "," + String1;
                     State013 = SqlString8 + String1;     
                     #endregion
 
                     #region Date
                     CaseTime0 = tt1.Tables[TabName].Rows[i]["inspection_datetime_s"].ToString().Trim();
                     if (CaseTime0 != "")
-                        CaseTime0 = this.RDate(DateTime.Parse(CaseTime0).ToShortDateString(), "2");
+                        CaseTime0 = this.RDate(CaseTime0, "2");
                     #endregion
 
                     #region 專業代號
-                    if (tt1.Tables["toxic"].Rows[i]["control_id"].ToString().Trim() != "") Check_type = "1";
-                    else if (tt1.Tables["toxic"].Rows[i]["control_id"].ToString().Trim() == "1") Check_type = "3";
+                    if (tt1.Tables["toxic"].Rows[i]["control_id"].ToString().Trim() == "1") Check_type = "3";
+                    else if (tt1.Tables["toxic"].Rows[i]["control_id"].ToString().Trim() != "") Check_type = "1";
                     else Check_type = "2";
                     #endregion
 
@@ -255,6 +255,7 @@ namespace TEST4
                     String[] Check1a = { "", "" };
                     for (int j = 1; j <= 2; j++)
                     {
+                        Sample_State = "";
                         Sample0 = tt1.Tables[TabName].Rows[i]["state0401_" + j + ""].ToString().Trim();
                         ReSample0 = tt1.Tables[TabName].Rows[i]["state0402_" + j + ""].ToString().Trim();
                         if (Sample0 == "True")
@@ -312,7 +313,7 @@ namespace TEST4
                     for (int j = 1; j <= 3; j++)
                     {
                         PublicItem[j - 1] = tt1.Tables[TabName].Rows[i]["public0" + j + ""].ToString().Trim();
-                        if (j != 1 && PublicItem[j - 1] == "True") Audit_Item += "," + j; else if (PublicItem[j - 1] == "True") Audit_Item = j.ToString().Trim();
+                        if (Audit_Item != "" && PublicItem[j - 1] == "True") Audit_Item += "," + j; else if (PublicItem[j - 1] == "True") Audit_Item = j.ToString().Trim();
                     }
 
                     #region DocNO
@@ -528,10 +529,13 @@ namespace TEST4
 
                     SQLString_EXEC = SQLString3 + SQLString_Ins + N_SQLStr;
                     cn_APP.Open();
-                    dbCmd.Connection = cn_APP;
-                    dbCmd.CommandText = SQLString_EXEC;
-                    dbCmd.ExecuteNonQuery();
-                    cn_APP.Close();
+                    try
+                    {
+                        dbCmd.Connection = cn_APP;
+                        dbCmd.CommandText = SQLString_EXEC;
+                        dbCmd.ExecuteNonQuery();
+                    }
+                    finally { cn_APP.Close(); }
                 }
             }
             #endregion
@@ -654,8 +658,8 @@ namespace TEST4
                     Deposit_Date = RDate(tt1.Tables[TabName].Rows[i]["last_create_datetime"].ToString().Trim(), "4");
                     Document_Date = RDate(tt1.Tables[TabName].Rows[i]["penalty_build_date"].ToString().Trim(), "3");
                     #endregion
-                    if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() != "") Check_Type = "1";//'內控
-                    else if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() == "1") Check_Type = "3";//公私代收
+                    if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() == "1") Check_Type = "3";//公私代收
+                    else if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() != "") Check_Type = "1";//'內控
                     else Check_Type = "2";
                     string LawSQLStr, LawNo, StringCondition;
                     char[] CharArray;
@@ -677,7 +681,7 @@ namespace TEST4
                             RLawSQLStrry = StringCondition.Split(CharArray);
                             if (RLawSQLStrry.Length > 1)
                             {
-                                LawSQLStr = RLawSQLStrry[1];
+                                LawSQLStr = string.Join("", RLawSQLStrry, 1, RLawSQLStrry.Length - 1);
                                 for (int k = 0; k <= 2; k++)
                                 {
                                     int1 = LawSQLStr.IndexOf(LawCond[k]);
@@ -754,10 +758,13 @@ namespace TEST4
 
                     SQLStr = SQLStr + SQLString_1 + DocString + N_SQLStr;
                     cn_APP.Open();
-                    dbCmd.Connection = cn_APP;
-                    dbCmd.CommandText = SQLStr;
-                    dbCmd.ExecuteNonQuery();
-                    cn_APP.Close();
+                    try
+                    {
+                        dbCmd.Connection = cn_APP;
+                        dbCmd.CommandText = SQLStr;
+                        dbCmd.ExecuteNonQuery();
+                    }
+                    finally { cn_APP.Close(); }
                 }
             }
             #endregion

@@ -210,6 +210,31 @@ public class PageTests(Site site) : IClassFixture<Site>
     }
 
     [Fact]
+    public async Task Imports_ConvertFlagsTimesPersonsAndLawsAlikeInWebForm1AndWebForm2()
+    {
+        Record[] Records(string id, DateTime day) =>
+        [
+            Site.Toxic(id, "16", day, ("control_id", "1"), ("sex", true), ("inspection_datetime_s", day.AddHours(9).AddMinutes(5)),
+                ("state0103", true), ("state0104", true), ("state0401_1", true), ("public02", true)),
+            Site.Penalty(id + "-P", id, "16", day, ("control_id", "1"), ("sex", true),
+                ("penalty_transgress_law", "毒性及關注化學物質管理法第7條第1項第2款")),
+        ];
+        site.Eems([.. Records("M-1", Today), .. Records("M-2", Today.AddDays(-1))]);
+        await site.Click("Button6");
+        await site.Click("Button7", Range(Today, Today));
+        await site.Get("WebForm2.aspx");
+        foreach (var (id, day) in new[] { ("M-1", Today), ("M-2", Today.AddDays(-1)) })
+        {
+            Assert.Equal(["3", $"{day.Year - 1911:000}{day:MMdd}0905", "2", "3,8", "1", "", "測試工廠", "男"], Assert.Single(site.Rows(
+                "select A.Org_Type, A.Audit_Date, A.Type_Item, A.Audit_Item, A.OpMen, A.ReMen, B.N_Name, B.N_Sex" +
+                " from Audit1 A join Audit_NoListData B on A.List_No=B.List_No where A.Inspection_id=$id", ("$id", id))));
+            Assert.Equal(["3", "7;1;2", "測試工廠"], Assert.Single(site.Rows(
+                "select A.Org_Type, A.Law1, B.N_Name from Punish1 A join Punish_NoListData B on A.Punish_No=B.Punish_No where A.penalty_id=$id",
+                ("$id", id + "-P"))));
+        }
+    }
+
+    [Fact]
     public async Task Names_WithAnApostropheAreImportedIntact()
     {
         site.Eems(Site.Toxic("Q-1", "14", Today.AddDays(-3), ("name", "O'Brien 化工")), Site.Toxic("Q-2", "14", Today.AddDays(-1), ("name", "D'Arcy 工廠")));
@@ -230,15 +255,15 @@ public class PageTests(Site site) : IClassFixture<Site>
     }
 
     [Fact]
-    public async Task Criminate_OfADepartmentAlreadyHeldIsLoggedAndDeleted()
+    public async Task Criminate_OfADepartmentAlreadyHeldIsLoggedDeletedAndReplaced()
     {
         site.Rows("insert into Criminate (department_id, criminate_id) values ($d, 'OLD')", ("$d", "41"));
         site.Eipms(Site.Criminate("NEW", "41", Today));
         string label = Site.Label(await site.Click("Button11"));
         Assert.StartsWith("Insert Into Criminate_Log ([department_id],", label);
         Assert.Contains(",mod_date)\tselect [department_id],", label);
-        Assert.Contains("delete Criminate Where department_id='41'", label);
-        Assert.DoesNotContain("Insert Criminate", label);
+        Assert.Contains("delete Criminate Where department_id='41'\t\tInsert Criminate ([department_id],", label);
+        Assert.Contains(")Values('41','','','','NEW',", label);
         Assert.Empty(site.Rows("select * from Criminate_Log"));
     }
 
@@ -253,6 +278,8 @@ public class PageTests(Site site) : IClassFixture<Site>
         Assert.Equal((false, false, true), (grid.Contains("F-OLD"), grid.Contains("F-2007"), grid.Contains("F-NOW")));
         grid = Site.Grid(await site.Click("Button9", ("TextBox2", "1/1/2008")));
         Assert.Equal((false, false, true), (grid.Contains("F-OLD"), grid.Contains("F-2007"), grid.Contains("F-NOW")));
+        grid = Site.Grid(await site.Click("Button9", ("TextBox3", D(Today.AddDays(-1)))));
+        Assert.Equal((false, true, false), (grid.Contains("F-OLD"), grid.Contains("F-2007"), grid.Contains("F-NOW")));
     }
 
     [Fact]
