@@ -268,7 +268,7 @@ public class PageTests(Site site) : IClassFixture<Site>
     }
 
     [Fact]
-    public async Task DateDefaults_WhenTheBoxesAreEmptyOrOnlyTheStartIsGiven()
+    public async Task DateDefaults_WhenTheBoxesAreEmptyOrOnlyOneIsGiven()
     {
         site.Eems(Site.Toxic("F-OLD", "01", new DateTime(2007, 6, 15)), Site.Toxic("F-2007", "01", new DateTime(2007, 8, 15)),
             Site.Toxic("F-NOW", "01", Today));
