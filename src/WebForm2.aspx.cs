@@ -67,7 +67,7 @@ namespace TEST4
             List_Year = List_Year.Substring(List_Year.Length - 3, 3);
 
             #region for
-            string Department_id, Check_type, DEL_SQLStr, SQLString, WhereStr, SQLString3, SQLString_Ins, SQLString_EXEC;
+            string List_No, Check_type, DEL_SQLStr, SQLString, WhereStr, AddSave, SQLString_Ins, SQLString_EXEC;
             SqlDataReader rd;
 
             for (int i = 0; i < tt1.Tables[TabName].Rows.Count; i++)
@@ -83,14 +83,14 @@ namespace TEST4
 
 
                 #region 刪除
-                SQLString3 = "";
-                Department_id = ""; WhereStr = " Where isnull(A.inspection_id,'')='" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_id"].ToString()) + "'" + "\t And Left(A.List_No,1)='" + RList_No + "'  ";
+                AddSave = "";
+                List_No = ""; WhereStr = " Where isnull(A.inspection_id,'')='" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_id"].ToString()) + "'" + "\t And Left(A.List_No,1)='" + RList_No + "'  ";
                 SQLString = "Select * From Audit1 A " + WhereStr + " ";
                 DEL_SQLStr = ""; Msg = "";
                 rd = Public.DataRd(SQLString);
                 if (rd.Read() == true)
                 {
-                    Department_id = SqlText(rd["List_No"].ToString().Trim());
+                    List_No = SqlText(rd["List_No"].ToString().Trim());
                     DEL_SQLStr = "\tInsert Into Audit1_m (" +
                          "\t\tList_No, Org_Type, Org_No, Fac_Name, Fac_Addr, Fac_Tel," +
                          "\t\tAudit_Date, Audit_Type, Audit_Other, Audit_Case, Type_Item, " +
@@ -118,12 +118,12 @@ namespace TEST4
                          "\t\tLeft Join Audit_NoListData B on A.List_No=B.List_No" + "\t" + WhereStr;
 
                     DEL_SQLStr += "\tdelete Audit1" +
-                        "\tWhere List_No='" + Department_id + "'" +
+                        "\tWhere List_No='" + List_No + "'" +
                         "\t";
                     DEL_SQLStr += "\tdelete Audit_NoListData" +
-                        "\tWhere List_No='" + Department_id + "'" +
+                        "\tWhere List_No='" + List_No + "'" +
                         "\t";
-                    SQLString3 = DEL_SQLStr;
+                    AddSave = DEL_SQLStr;
                 }
                 rd.Close();
                 Public.cn.Close();
@@ -131,10 +131,10 @@ namespace TEST4
 
                 if (tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim() != "99")
                 {
-                    string N_SQLStr = "", List_Num, Max_Num, Control_No, Scene = "", Discharge = "", Sex, State013, SqlString8, String1,
-                        CaseTime0, Publish0 = "", Publish = "", RruleNum = "", Check_Project = "", mcerRruleCode = "", Sample_State = "",
-                        Limit_State = "", DailyTimesLimit = "", State0301, State0301Other, State0301Mark, Public1;
-                    if (Department_id == "")
+                    string N_SQLStr = "", List_Num, Max_Num, Control_No, Illegal = "", State0701 = "", Sex, State010, NewState010, LastState010,
+                        CaseTime0, Keyin_Date = "", Update_Date = "", State1400 = "", Audit_Status = "", Inspection = "", Sample_State = "",
+                        State1005 = "", State1103 = "", State0301, State0301Other, State0301Mark, Toxic_No;
+                    if (List_No == "")
                     {
                         //找出流水號
                         SQLString = "Select  MAX(List_Num) as Max_Num From Audit_list" +
@@ -154,50 +154,50 @@ namespace TEST4
                             List_Num = "0000" + Max_Num;
 
                             //沒有文號,以流水號為文號
-                            Department_id = RList_No + "11" + List_Year + ListNum_For_Insert.Substring(ListNum_For_Insert.Length - 4, 4);
+                            List_No = RList_No + "11" + List_Year + ListNum_For_Insert.Substring(ListNum_For_Insert.Length - 4, 4);
                             List_Num = List_Num.Substring(List_Num.Length - 5, 5);
                         }
                         else
                         {//沒有文號,以流水號為文號
-                            Department_id = RList_No + "11" + List_Year + ListNum_For_Insert;
+                            List_No = RList_No + "11" + List_Year + ListNum_For_Insert;
                         }
-                        SQLString3 = "Insert Audit_List Values('" + RList_No
+                        AddSave = "Insert Audit_List Values('" + RList_No
                             + "','" + List_Year + "','" + List_Num + "','1')";
                     }
 
 
                     Control_No = tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim();
 
-                    #region Area_Limit
-                    Scene = ""; State013 = ""; SqlString8 = ""; String1 = "";
+                    #region 稽查手段
+                    Illegal = ""; State010 = ""; NewState010 = ""; LastState010 = "";
                     for (int j = 1; j <= 8; j++)
                         if (tt1.Tables[TabName].Rows[i]["state010" + j + ""].ToString().Trim() == "True")
                         {
-                            State013 = "";
-                            if (SqlString8 != "" && j != 3) SqlString8 += ",";
+                            State010 = "";
+                            if (NewState010 != "" && j != 3) NewState010 += ",";
                             switch (j)
                             {
                                 case 1:
-                                    State013 = "1"; break;
+                                    State010 = "1"; break;
                                 case 2:
-                                    State013 = "2"; break;
+                                    State010 = "2"; break;
                                 case 3:
-                                    String1 += "8"; break;
+                                    LastState010 += "8"; break;
                                 case 4:
-                                    State013 = "3"; break;
+                                    State010 = "3"; break;
                                 case 5:
-                                    State013 = "4"; break;
+                                    State010 = "4"; break;
                                 case 6:
-                                    State013 = "5"; break;
+                                    State010 = "5"; break;
                                 case 7:
-                                    State013 = "6"; break;
+                                    State010 = "6"; break;
                                 case 8:
-                                    State013 = "7"; break;
+                                    State010 = "7"; break;
                             }
-                            SqlString8 += State013;
+                            NewState010 += State010;
                         }
-                    if (SqlString8 != "" && String1 != "") String1 = "," + String1;
-                    State013 = SqlString8 + String1;     
+                    if (NewState010 != "" && LastState010 != "") LastState010 = "," + LastState010;
+                    State010 = NewState010 + LastState010;     
                     #endregion
 
                     #region Date
@@ -212,47 +212,47 @@ namespace TEST4
                     else Check_type = "2";
                     #endregion
 
-                    #region 查獲狀
-                    if (tt1.Tables[TabName].Rows[i]["state0201"].ToString().Trim() == "True") Scene = "有";
-                    else if (tt1.Tables[TabName].Rows[i]["state0201"].ToString().Trim() == "False") Scene = "無";
+                    #region 發現違法人員
+                    if (tt1.Tables[TabName].Rows[i]["state0201"].ToString().Trim() == "True") Illegal = "有";
+                    else if (tt1.Tables[TabName].Rows[i]["state0201"].ToString().Trim() == "False") Illegal = "無";
                     #endregion
-                    #region 排放情形
-                    if (tt1.Tables[TabName].Rows[i]["state0701"].ToString().Trim() == "True") Discharge = "1";
-                    if (tt1.Tables[TabName].Rows[i]["state0702"].ToString().Trim() == "True") { if (Discharge != "") Discharge += ","; Discharge += "2"; }
+                    #region 查核計畫
+                    if (tt1.Tables[TabName].Rows[i]["state0701"].ToString().Trim() == "True") State0701 = "1";
+                    if (tt1.Tables[TabName].Rows[i]["state0702"].ToString().Trim() == "True") { if (State0701 != "") State0701 += ","; State0701 += "2"; }
                     #endregion
-                    #region 現勘時間Check_Date
-                    Publish0 = tt1.Tables[TabName].Rows[i]["create_datetime"].ToString().Trim();
-                    if (Publish0 != "") Publish0 = DateTime.Parse(Publish0).ToShortDateString();
+                    #region Keyin_Date
+                    Keyin_Date = tt1.Tables[TabName].Rows[i]["create_datetime"].ToString().Trim();
+                    if (Keyin_Date != "") Keyin_Date = DateTime.Parse(Keyin_Date).ToShortDateString();
                     #endregion
                     
-                    #region 發文日期
-                    Publish = tt1.Tables[TabName].Rows[i]["create_datetime"].ToString().Trim();
-                    if (Publish != "") Publish = DateTime.Parse(Publish).ToShortDateString();
+                    #region Update_Date
+                    Update_Date = tt1.Tables[TabName].Rows[i]["create_datetime"].ToString().Trim();
+                    if (Update_Date != "") Update_Date = DateTime.Parse(Update_Date).ToShortDateString();
                     #endregion
-                    #region 行業別DepType
+                    #region 檢測方式
                     for (int j = 1; j <= 4; j++)
-                        if (tt1.Tables[TabName].Rows[i]["state140" + j + ""].ToString().Trim() == "True") { RruleNum = j.ToString().Trim(); j = 4; }
+                        if (tt1.Tables[TabName].Rows[i]["state140" + j + ""].ToString().Trim() == "True") { State1400 = j.ToString().Trim(); j = 4; }
                     #endregion
 
-                    #region Illness是否合格
+                    #region 複查合格
                     string Cond_Result = tt1.Tables[TabName].Rows[i]["condition_dopenalty"].ToString().Trim();
                     if (Cond_Result == "0") Cond_Result = "合格";
                     else Cond_Result = "不合格";
                     #endregion
 
-                    #region 判煙排放有無
+                    #region 查閱
                     string State0901 = tt1.Tables[TabName].Rows[i]["state0901"].ToString().Trim();
-                    if (State0901 == "0") mcerRruleCode = "N"; else if (State0901 == "1") mcerRruleCode = "Y"; else mcerRruleCode = "-";
+                    if (State0901 == "0") Inspection = "N"; else if (State0901 == "1") Inspection = "Y"; else Inspection = "-";
                     State0901 = tt1.Tables[TabName].Rows[i]["state0902"].ToString().Trim();
-                    if (State0901 == "0") mcerRruleCode += ";N"; else if (State0901 == "1") mcerRruleCode += ";Y"; else mcerRruleCode += ";-";
+                    if (State0901 == "0") Inspection += ";N"; else if (State0901 == "1") Inspection += ";Y"; else Inspection += ";-";
                     State0901 = tt1.Tables[TabName].Rows[i]["state1112"].ToString().Trim();
-                    if (State0901 == "0") mcerRruleCode += ";N"; else if (State0901 == "1") mcerRruleCode += ";Y"; else mcerRruleCode += ";-";
+                    if (State0901 == "0") Inspection += ";N"; else if (State0901 == "1") Inspection += ";Y"; else Inspection += ";-";
                     #endregion
 
                     #region Check1,Check2: 採樣，複採
                     string Sample0 = "", ReSample0 = "";
 
-                    String[] Check1a = { "", "" };
+                    String[] State0401 = { "", "" };
                     for (int j = 1; j <= 2; j++)
                     {
                         Sample_State = "";
@@ -266,39 +266,39 @@ namespace TEST4
                                     Sample_State += "," + k;
                         }
                         else if (ReSample0 == "True") Sample_State = "2";
-                        Check1a[j - 1] = Sample_State;
+                        State0401[j - 1] = Sample_State;
                     }
                     #endregion
-                    #region AreoLimit
-                    if (tt1.Tables[TabName].Rows[i]["state1005"].ToString().Trim() == "0") Limit_State = "2";
-                    else if (tt1.Tables[TabName].Rows[i]["state1005"].ToString().Trim() == "1") Limit_State = "1";
+                    #region 不合格
+                    if (tt1.Tables[TabName].Rows[i]["state1005"].ToString().Trim() == "0") State1005 = "2";
+                    else if (tt1.Tables[TabName].Rows[i]["state1005"].ToString().Trim() == "1") State1005 = "1";
                     #endregion
 
-                    #region DailyTimesLimit
-                    if (tt1.Tables[TabName].Rows[i]["state1103"].ToString().Trim() == "0") DailyTimesLimit = "2";
-                    else if (tt1.Tables[TabName].Rows[i]["state1103"].ToString().Trim() == "1") DailyTimesLimit = "1";
+                    #region 有無複查服務卡
+                    if (tt1.Tables[TabName].Rows[i]["state1103"].ToString().Trim() == "0") State1103 = "2";
+                    else if (tt1.Tables[TabName].Rows[i]["state1103"].ToString().Trim() == "1") State1103 = "1";
                     #endregion
-                    #region Check_Project
-                    Check_Project = tt1.Tables[TabName].Rows[i]["inspection_condition_id"].ToString().Trim();
-                    switch (Check_Project)
+                    #region 稽查狀態
+                    Audit_Status = tt1.Tables[TabName].Rows[i]["inspection_condition_id"].ToString().Trim();
+                    switch (Audit_Status)
                     {
                         case "1":
-                            Check_Project = "1";//路邊判煙
+                            Audit_Status = "1";//訪查
                             break;
                         case "7":
-                            Check_Project = "2";//路邊檢測
+                            Audit_Status = "2";//稽查
                             break;
                         case "3":
-                            Check_Project = "3";//現場採樣
+                            Audit_Status = "3";//複查
                             break;
                         case "4":
-                            Check_Project = "4";//個別檢測
+                            Audit_Status = "4";//查閱紀錄
                             break;
                         case "10":
-                            Check_Project = "5";//特殊場合管理
+                            Audit_Status = "5";//會勘
                             break;
                         case "13":
-                            Check_Project = "6";//跟隨查核
+                            Audit_Status = "6";//試車
                             break;
                         default:
                             break;
@@ -309,17 +309,17 @@ namespace TEST4
                     State0301 = tt1.Tables[TabName].Rows[i]["inspection_property_id"].ToString().Trim();
                     State0301Other = tt1.Tables[TabName].Rows[i]["inspection_property_other"].ToString().Trim();
                     State0301Mark = tt1.Tables[TabName].Rows[i]["case_id"].ToString().Trim();
-                    String Audit_Item = ""; String[] PublicItem = {"", "", "" }; 
+                    String Type_Item = ""; String[] PublicItem = {"", "", "" }; 
                     for (int j = 1; j <= 3; j++)
                     {
                         PublicItem[j - 1] = tt1.Tables[TabName].Rows[i]["public0" + j + ""].ToString().Trim();
-                        if (Audit_Item != "" && PublicItem[j - 1] == "True") Audit_Item += "," + j; else if (PublicItem[j - 1] == "True") Audit_Item = j.ToString().Trim();
+                        if (Type_Item != "" && PublicItem[j - 1] == "True") Type_Item += "," + j; else if (PublicItem[j - 1] == "True") Type_Item = j.ToString().Trim();
                     }
 
-                    #region DocNO
+                    #region 列管檔號
 
-                    Public1  = tt1.Tables[TabName].Rows[i]["state03"].ToString().Trim();
-                    if (Public1.Trim()!="")  Public1  = ToxNO(Public1  );
+                    Toxic_No  = tt1.Tables[TabName].Rows[i]["state03"].ToString().Trim();
+                    if (Toxic_No.Trim()!="")  Toxic_No  = ToxNO(Toxic_No  );
                     #endregion
 
                     #region 有公共項目時改為98
@@ -480,14 +480,14 @@ namespace TEST4
                         "\t\tInspection_id," +
                         "\tEEMSIN " +
                         ")" +
-                        "\t\tValues('" + Department_id + "',\t\t\t'" + Check_type + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["r_address"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "','" + CaseTime0 + "',\t\t\t'" + State0301.Trim() + "',\t\t\t'" + SqlText(State0301Other) + "','" + SqlText(State0301Mark) + "','" + Audit_Item + "','" + State013 + "','" + Scene + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["state0501"].ToString().Trim()) + "',\t\t\t'" + Ill_Vol + "',\t\t\t'" + Cond_Result.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["remarks"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_face"].ToString().Trim()) + "',\t\t\t'" + Discharge.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_no"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspector1"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["creator_name"].ToString().Trim()) + "','" + Publish0.Trim() + "',\t\t\t'" + Publish.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["last_creator_name"].ToString().Trim()) + "',\t\t\tNULL,NULL,NULL,'" + RruleNum + "','" + SqlText(Check_Project) + "','" + mcerRruleCode + "',\t\t\t'" + Check1a[0] + "','" + Check1a[1] + "','" + Limit_State + "','" + DailyTimesLimit + "',\t\t\t'" + SqlText(Public1) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_profile"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["Join_JoinDepWithPerson"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["Inspection_condition_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["Inspection_id"].ToString().Trim()) + "',\t\t\t'1'\t)";
+                        "\t\tValues('" + List_No + "',\t\t\t'" + Check_type + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["r_address"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "','" + CaseTime0 + "',\t\t\t'" + State0301.Trim() + "',\t\t\t'" + SqlText(State0301Other) + "','" + SqlText(State0301Mark) + "','" + Type_Item + "','" + State010 + "','" + Illegal + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["state0501"].ToString().Trim()) + "',\t\t\t'" + Ill_Vol + "',\t\t\t'" + Cond_Result.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["remarks"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_face"].ToString().Trim()) + "',\t\t\t'" + State0701.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_no"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspector1"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["creator_name"].ToString().Trim()) + "','" + Keyin_Date.Trim() + "',\t\t\t'" + Update_Date.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["last_creator_name"].ToString().Trim()) + "',\t\t\tNULL,NULL,NULL,'" + State1400 + "','" + SqlText(Audit_Status) + "','" + Inspection + "',\t\t\t'" + State0401[0] + "','" + State0401[1] + "','" + State1005 + "','" + State1103 + "',\t\t\t'" + SqlText(Toxic_No) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_profile"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["Join_JoinDepWithPerson"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["Inspection_condition_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["Inspection_id"].ToString().Trim()) + "',\t\t\t'1'\t)";
               
                     if (Check_type != "1")
                     {
                         switch (Check_type)
                         {
                             case "3":
-                                #region 'Audit_NoListData    
+                                #region Audit_NoListData    
                                 Sex = tt1.Tables[TabName].Rows[i]["sex"].ToString().Trim();
                                 if (Sex == "True") Sex = "男";
                                 else if (Sex == "False") Sex = "女";
@@ -497,12 +497,12 @@ namespace TEST4
                                     CaseTime0 = DateTime.Parse(CaseTime0).ToShortDateString();
 
                                 N_SQLStr = N_SQLStr + "Insert Audit_NoListData (List_No, N_Name, N_Sex, N_ID, N_Birthday, N_Tel, N_Addr, EEMSIN)" +
-                                    "\t\tValues ('" + Department_id.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(Sex.Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["idno"].ToString().Trim()) + "',\t\t\t\t'" + CaseTime0.Trim() + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["r_address"].ToString().Trim()) + "','1'\t)";;
+                                    "\t\tValues ('" + List_No.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(Sex.Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["idno"].ToString().Trim()) + "',\t\t\t\t'" + CaseTime0.Trim() + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["r_address"].ToString().Trim()) + "','1'\t)";;
                                 #endregion
                                 break;
 
                             case "2":
-                                #region niallistdata
+                                #region Audit_NoListData
                                 Sex = tt1.Tables[TabName].Rows[i]["deputy_sex"].ToString().Trim();
                                 if (Sex == "True") Sex = "男"; else if (Sex == "False") Sex = "女";
 
@@ -512,7 +512,7 @@ namespace TEST4
 
                                 N_SQLStr = N_SQLStr + "\tInsert Audit_NoListData (List_No, Org_Name, Org_Tel, Org_Addr,"
                                     + " Boss_Name, Boss_Sex, Boss_ID, Boss_Birthday, EEMSIN)"
-                                    + "\t\tValues ('" + Department_id.Trim() + "',"
+                                    + "\t\tValues ('" + List_No.Trim() + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["p_address"].ToString().Trim()) + "',"
@@ -527,7 +527,7 @@ namespace TEST4
                     }
                     #endregion
 
-                    SQLString_EXEC = SQLString3 + SQLString_Ins + N_SQLStr;
+                    SQLString_EXEC = AddSave + SQLString_Ins + N_SQLStr;
                     cn_APP.Open();
                     try
                     {
@@ -558,8 +558,8 @@ namespace TEST4
             List_Year = List_Year.Substring(List_Year.Length - 3, 3);
 
             #region for
-            string Department_id, SQLString, WhereStr, SQLString2, SQLString_1, Max_Num,
-                 List_Num, IDate, IDeadLineDate, Date_Var0, PublishDate, Deposit_Date, Document_Date, Check_Type, DocString;
+            string Punish_No, SQLString, WhereStr, SQLString2, SQLString_1, Max_Num,
+                 List_Num, IDate, IDeadLineDate, Limit_Date, Keyin_Date, Update_Date, A_D_Date, Check_Type, DocString;
             string RList_No;
             for (int i = 0; i < tt1.Tables[TabName].Rows.Count; i++)
             {
@@ -573,14 +573,14 @@ namespace TEST4
                 else { RList_No = COU(tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim()); }
 
                 #region 刪除
-                Department_id = "";
+                Punish_No = "";
                 WhereStr = "Where isnull(A.File_no,'')='" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_id"].ToString().Trim()) + "' And Left(A.Punish_No,1)='" + RList_No + "' and  isnull(inspection_id,'')<>'' ";
                 SQLString = "Select * From Punish1 A " + WhereStr + " ";
                 SQLString2 = ""; SQLString_1 = ""; Msg = "";
                 SqlDataReader rd = Public.DataRd(SQLString);
                 if (rd.Read() == true)
                 {
-                    Department_id = SqlText(rd["Punish_No"].ToString().Trim());
+                    Punish_No = SqlText(rd["Punish_No"].ToString().Trim());
                     SQLString2 = "\tInsert Into Punish1_m (" +
                         "\t\tPunish_No, List_No, Org_Type, Org_No, Punish_Date, Fact, Ill_Place, " +
                         "\t\tPunish_Money, Improve_Date, Punish_Type, Law1, Law2, Limit_Date, Place, File_No," +
@@ -603,9 +603,9 @@ namespace TEST4
 
 
                     SQLString2 = SQLString2 +
-                        "Delete Punish1 Where Punish_No='" + Department_id + "' ";
+                        "Delete Punish1 Where Punish_No='" + Punish_No + "' ";
                     SQLString2 = SQLString2 +
-                        "Delete Punish_NoListData Where Punish_No='" + Department_id + "' ";
+                        "Delete Punish_NoListData Where Punish_No='" + Punish_No + "' ";
                     SQLString_1 = SQLString2;
                 }
                 rd.Close();
@@ -613,9 +613,9 @@ namespace TEST4
 
                 if (tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim() != "99")
                 {
-                    string N_SQLStr = "", CheckID = "", Defensible = "", Sex = "", SQLStr = "", sql = "";
+                    string N_SQLStr = "", Org_No = "", N_Birthday = "", Sex = "", SQLStr = "", sql = "";
                     string[] Law = { "", "" };
-                    if (Department_id == "")
+                    if (Punish_No == "")
                     {
                         SQLString = "Select  MAX(List_Num) as Max_Num From Audit_list" +
                                 "\t\tWhere List_no='" + RList_No + "' and " +
@@ -631,11 +631,11 @@ namespace TEST4
                             Max_Num = (int.Parse(Max_Num.ToString().Trim()) + 1).ToString();
                             List_Num = "0000" + Max_Num;
                             List_Num = List_Num.Substring(List_Num.Length - 5, 5);
-                            Department_id = RList_No + "2" + List_Year + List_Num.Substring(List_Num.Length - 5, 5);
+                            Punish_No = RList_No + "2" + List_Year + List_Num.Substring(List_Num.Length - 5, 5);
                         }
                         else
                         {
-                            Department_id = RList_No + "2" + List_Year + List_Num.Substring(List_Num.Length - 5, 5);
+                            Punish_No = RList_No + "2" + List_Year + List_Num.Substring(List_Num.Length - 5, 5);
                         }
                         SQLStr = "Insert Audit_List Values('" + RList_No + "','" + List_Year + "','" + List_Num 
                             + "','2')";
@@ -651,44 +651,44 @@ namespace TEST4
                     #region 日期
                     IDate = RDate(tt1.Tables[TabName].Rows[i]["inspection_datetime_s"].ToString().Trim(), "2");
                     IDeadLineDate = RDate(tt1.Tables[TabName].Rows[i]["improve_deadline"].ToString().Trim(), "3");
-                    Date_Var0 = null;
+                    Limit_Date = null;
                     
 
-                    PublishDate = RDate(tt1.Tables[TabName].Rows[i]["create_datetime"].ToString().Trim(), "4");
-                    Deposit_Date = RDate(tt1.Tables[TabName].Rows[i]["last_create_datetime"].ToString().Trim(), "4");
-                    Document_Date = RDate(tt1.Tables[TabName].Rows[i]["penalty_build_date"].ToString().Trim(), "3");
+                    Keyin_Date = RDate(tt1.Tables[TabName].Rows[i]["create_datetime"].ToString().Trim(), "4");
+                    Update_Date = RDate(tt1.Tables[TabName].Rows[i]["last_create_datetime"].ToString().Trim(), "4");
+                    A_D_Date = RDate(tt1.Tables[TabName].Rows[i]["penalty_build_date"].ToString().Trim(), "3");
                     #endregion
                     if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() == "1") Check_Type = "3";//公私代收
                     else if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() != "") Check_Type = "1";//'內控
                     else Check_Type = "2";
-                    string LawSQLStr, LawNo, StringCondition;
+                    string LawText, LawNo, StringCondition;
                     char[] CharArray;
-                    string[] RLawSQLStrry;
+                    string[] LawParts;
                     string[] LawCond = { "條", "項", "款" };
-                    int int1;
+                    int LawRef;
                     for (int j = 0; j <= 1; j++)
                     {
                         LawNo = "";
                         if (j == 0)
-                            LawSQLStr = tt1.Tables[TabName].Rows[i]["penalty_transgress_law"].ToString().Trim();
+                            LawText = tt1.Tables[TabName].Rows[i]["penalty_transgress_law"].ToString().Trim();
                         else
-                            LawSQLStr = tt1.Tables[TabName].Rows[i]["penalty_plaw"].ToString().Trim();
+                            LawText = tt1.Tables[TabName].Rows[i]["penalty_plaw"].ToString().Trim();
 
-                        if (LawSQLStr != "")
+                        if (LawText != "")
                         {
-                            StringCondition = LawSQLStr;
+                            StringCondition = LawText;
                             CharArray = new char[] { '第' };
-                            RLawSQLStrry = StringCondition.Split(CharArray);
-                            if (RLawSQLStrry.Length > 1)
+                            LawParts = StringCondition.Split(CharArray);
+                            if (LawParts.Length > 1)
                             {
-                                LawSQLStr = string.Join("", RLawSQLStrry, 1, RLawSQLStrry.Length - 1);
+                                LawText = string.Join("", LawParts, 1, LawParts.Length - 1);
                                 for (int k = 0; k <= 2; k++)
                                 {
-                                    int1 = LawSQLStr.IndexOf(LawCond[k]);
-                                    if (int1 > -1)
+                                    LawRef = LawText.IndexOf(LawCond[k]);
+                                    if (LawRef > -1)
                                     {
-                                        LawNo +=((LawSQLStr.Substring(0, int1)));
-                                        LawSQLStr= (LawSQLStr.Remove(0, int1 + 1));
+                                        LawNo +=((LawText.Substring(0, LawRef)));
+                                        LawText= (LawText.Remove(0, LawRef + 1));
                                         
                                     }
                                     if (k != 2) LawNo += ";"; 
@@ -698,15 +698,15 @@ namespace TEST4
                         Law[j] = LawNo;
                     }
 
-                    CheckID = "";
-                    if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() == "") CheckID = "null"; else CheckID = "'"+SqlText(tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim())+"'";
+                    Org_No = "";
+                    if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() == "") Org_No = "null"; else Org_No = "'"+SqlText(tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim())+"'";
                     SQLString = "\tInsert Punish1(Punish_No, List_No, Org_Type, Org_No, Punish_Date, " +
                     "\t\tFact, Ill_Place, Punish_Money, Improve_Date, Punish_Type, Law1, Law2, Limit_Date, Place,  " +
                     "\t\tFile_No, Keyin_Name, Keyin_Date, Update_date, Update_Name, NoList_Notes , Punish_Type_Notes, " +
-                    "\t\tA_D_Date, DocNo ,inspection_id, penalty_id, EEMSIN) \t\tValues('" + Department_id + "','" + AuditListNo + "','" + Check_Type + "',\t\t\t" + CheckID + ",'" + IDate + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_state"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_place"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_money"].ToString().Trim()) + "',\t\t\t'" + IDeadLineDate + "','11',\t\t\t'" + SqlText(Law[0]) + "','" + SqlText(Law[1]) + "',\t\t\t'" + Date_Var0 + "',NULL,\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["creator_name"].ToString().Trim()) + "',\t\t\t'" + PublishDate + "','" + Deposit_Date + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["last_creator_name"].ToString().Trim()) + "',NULL,\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["gist_add"].ToString().Trim()) + "',\t\t\t'" + Document_Date + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["document_no"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_id"].ToString().Trim()) + "',\t\t\t'1')";
+                    "\t\tA_D_Date, DocNo ,inspection_id, penalty_id, EEMSIN) \t\tValues('" + Punish_No + "','" + AuditListNo + "','" + Check_Type + "',\t\t\t" + Org_No + ",'" + IDate + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_state"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_place"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_money"].ToString().Trim()) + "',\t\t\t'" + IDeadLineDate + "','11',\t\t\t'" + SqlText(Law[0]) + "','" + SqlText(Law[1]) + "',\t\t\t'" + Limit_Date + "',NULL,\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["creator_name"].ToString().Trim()) + "',\t\t\t'" + Keyin_Date + "','" + Update_Date + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["last_creator_name"].ToString().Trim()) + "',NULL,\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["gist_add"].ToString().Trim()) + "',\t\t\t'" + A_D_Date + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["document_no"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_id"].ToString().Trim()) + "',\t\t\t'1')";
                     DocString = SQLString;
 
-                    #region Noilistdata
+                    #region Punish_NoListData
                     if (Check_Type != "1")
                     {
                         switch (Check_Type)
@@ -716,16 +716,16 @@ namespace TEST4
                                 Sex = tt1.Tables[TabName].Rows[i]["sex"].ToString().Trim();
                                 if (Sex == "True") Sex = "男"; else if (Sex == "False") Sex = "女";
 
-                                Defensible = RDate(tt1.Tables[TabName].Rows[i]["birthday"].ToString().Trim(), "1");
+                                N_Birthday = RDate(tt1.Tables[TabName].Rows[i]["birthday"].ToString().Trim(), "1");
 
                                 N_SQLStr = N_SQLStr
                                     + "Insert Punish_NoListData (Punish_No, Org_Type, N_Name, N_Sex, N_ID, N_Birthday, N_Tel, N_Addr)"
-                                    + "\t\tValues ('" + Department_id + "','"
+                                    + "\t\tValues ('" + Punish_No + "','"
                                     + Check_Type + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(Sex.Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["idno"].ToString().Trim()) + "',"
-                                    + "\t\t\t\t'" + Defensible.Trim() + "',"
+                                    + "\t\t\t\t'" + N_Birthday.Trim() + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["r_address"].ToString().Trim()) + "'" +
                                 "\t)";
@@ -736,19 +736,19 @@ namespace TEST4
                                 Sex = tt1.Tables[TabName].Rows[i]["deputy_sex"].ToString().Trim();
                                 if (Sex == "True") Sex = "男"; else if (Sex == "False") Sex = "女";
 
-                                Defensible = RDate(tt1.Tables[TabName].Rows[i]["deputy_birthday"].ToString().Trim(), "1");
+                                N_Birthday = RDate(tt1.Tables[TabName].Rows[i]["deputy_birthday"].ToString().Trim(), "1");
 
                                 N_SQLStr = N_SQLStr
                                     + "Insert Punish_NoListData (Punish_No, Org_Type, Org_Name, Org_Tel, Org_Addr,"
                                     + "\t\tBoss_Name, Boss_Sex, Boss_ID, Boss_Birthday)"
-                                    + "\t\tValues ('" + Department_id + "','" + Check_Type + "',"
+                                    + "\t\tValues ('" + Punish_No + "','" + Check_Type + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["p_address"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["deputy_name"].ToString().Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(Sex.Trim()) + "',"
                                     + "\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["deputy_idno"].ToString().Trim()) + "',"
-                                    + "\t\t\t\t'" + Defensible.Trim() + "'" +
+                                    + "\t\t\t\t'" + N_Birthday.Trim() + "'" +
                                 "\t)";
                                 #endregion
                                 break;
@@ -831,13 +831,13 @@ namespace TEST4
         //銷毀編號
         if (ToxCname.Trim() != "")
         {
-            string SQLStr9 = "\tSelect toxic_no From c_toxic Where cname = '" + SqlText(ToxCname) + "'\t";
-            SqlDataReader rd9 = Public.DataRd(SQLStr9);
-            if (rd9.Read() == true)
-                ToxCname = rd9["toxic_no"].ToString();
+            string SQLStr = "\tSelect toxic_no From c_toxic Where cname = '" + SqlText(ToxCname) + "'\t";
+            SqlDataReader rd = Public.DataRd(SQLStr);
+            if (rd.Read() == true)
+                ToxCname = rd["toxic_no"].ToString();
             else
                 ToxCname = "";
-            rd9.Close();
+            rd.Close();
             Public.cn.Close();
         }
         else
