@@ -294,7 +294,7 @@ namespace TEST4
 				//非99分局時，進行板頭號產生及新Audit1並回填至稽查記錄表筆號
 				if(department_id_1!="99") 
 				{ 
-					string sqlAuditlis="";						//板頭號Addnew Value
+					string sqlAuditList_Num="";						//板頭號Addnew Value
 					string sqlAuditList_No,sqlAuditNoListDate;		//板頭號相關Variables					
 					//判斷稽查秉內相同年度，相同type是否存有資料。注意:年度以eems為主且為3碼格式
 					if(List_NoAudit1=="")
@@ -310,21 +310,21 @@ namespace TEST4
 						if(drListNo.Read())
 							str_CtrList=drListNo["Max_Num"].ToString().Trim();
 						drListNo.Close();
-						sqlAuditlis="00001";
+						sqlAuditList_Num="00001";
 						sqlAuditList_No="0001";
 						if(str_CtrList!=null && str_CtrList!="")
 						{
 							int P=int.Parse(str_CtrList.ToString().Trim())+1;
 							sqlAuditList_No="0000"+P.ToString();
-							sqlAuditlis="0000"+P.ToString();
+							sqlAuditList_Num="0000"+P.ToString();
 							List_NoAudit1=City+"11"+CYear+sqlAuditList_No.Substring(sqlAuditList_No.Length-4,4);
-							sqlAuditlis=sqlAuditlis.Substring(sqlAuditlis.Length-5,5);
+							sqlAuditList_Num=sqlAuditList_Num.Substring(sqlAuditList_Num.Length-5,5);
 						}
 						else
 							List_NoAudit1=City+"11"+CYear+sqlAuditList_No;
 					
 						sqlAuditNoListDate="Insert Audit_List Values('"+City+"','"+CYear+
-							"','"+sqlAuditlis+"','1')";
+							"','"+sqlAuditList_Num+"','1')";
 						AddSave=sqlAuditNoListDate;		//新建表頭號
 					}
 								
@@ -487,11 +487,11 @@ namespace TEST4
 						ANewState1005="1";
 				
 					//有無複查服務卡
-					string rvtest="";
+					string ANewState1103="";
 					if(ds.Tables[table].Rows[E]["state1103"].ToString().Trim()=="0")
-						rvtest="2";
+						ANewState1103="2";
 					else if(ds.Tables[table].Rows[E]["state1103"].ToString().Trim()=="1")
-						rvtest="1";
+						ANewState1103="1";
 						
 					//稽查狀態
 					string NewStatus=ds.Tables[table].Rows[E]["inspection_condition_id"].ToString().Trim();
@@ -522,22 +522,22 @@ namespace TEST4
 					string Inspection_property_other=ds.Tables[table].Rows[E]["inspection_property_other"].ToString().Trim();
 					string case_id=ds.Tables[table].Rows[E]["case_id"].ToString().Trim();
 					//應到人
-					string strpseron="";		//是否有人陪同稽查
-					string[] ANewpseron={"","",""};		
+					string strperson="";		//是否有人陪同稽查
+					string[] ANewperson={"","",""};		
 					for (int inx=0;inx<3;inx++)
 					{
-						ANewpseron[inx]=ds.Tables[table].Rows[E]["public0"+(inx+1)+""].ToString().Trim();
-						if(strpseron!="" && ANewpseron[inx]=="True")
-							strpseron=strpseron+","+(inx+1);
-						else if(ANewpseron[inx]=="True")
-							strpseron=(inx+1).ToString().Trim();
+						ANewperson[inx]=ds.Tables[table].Rows[E]["public0"+(inx+1)+""].ToString().Trim();
+						if(strperson!="" && ANewperson[inx]=="True")
+							strperson=strperson+","+(inx+1);
+						else if(ANewperson[inx]=="True")
+							strperson=(inx+1).ToString().Trim();
 					}
 					//列管檔號
 					string N_Box_Num=ds.Tables[table].Rows[E]["state03"].ToString().Trim();
 					if(N_Box_Num.Trim()!="")
 						N_Box_Num= ToxNO(N_Box_Num);
 
-					if(ANewpseron[0]!="False" || ANewpseron[1]!="False" || ANewpseron[2]!="False")
+					if(ANewperson[0]!="False" || ANewperson[1]!="False" || ANewperson[2]!="False")
 						Inspection_property_id="98";
 
 					switch (Inspection_property_id)
@@ -705,7 +705,7 @@ namespace TEST4
 						+Inspection_property_id.Trim()+"','"
 						+Inspection_property_other+"','"
 						+case_id+"','"
-						+strpseron+"','"
+						+strperson+"','"
 						+State010+"','"
 						+AnewIllegal+"',\t\t\t'"
 						+ds.Tables[table].Rows[E]["state0501"].ToString().Trim()+"',\t\t\t'"
@@ -727,7 +727,7 @@ namespace TEST4
 						+ANewState0401[0]+"','"
 						+ANewState0401[1]+"','"
 						+ANewState1005+"','"
-						+rvtest+"',\t\t\t'"
+						+ANewState1103+"',\t\t\t'"
 						+N_Box_Num+"',\t\t\t'"
 						+ds.Tables[table].Rows[E]["inspection_profile"].ToString().Trim()+"',\t\t\t'"
 						+ds.Tables[table].Rows[E]["Join_JoinDepWithPerson"].ToString().Trim()+"',\t\t\t'"//eems判定
@@ -943,7 +943,7 @@ namespace TEST4
 				if(department_id_1!="99")
 				{
 					string sqlPunishNoListDate="";				//板頭號Addnew Value
-					string sqlPunishCode="";
+					string sqlPunish_NoListData="";
 					//判斷稽查秉內相同年度，相同type是否存有資料。注意:年度以eems為主且為3碼格式
 					if(List_NoPun1=="")
 					{
@@ -979,9 +979,9 @@ namespace TEST4
 					sqlPunishListNo="Select List_No From Audit1 "+
 						"\tWhere Inspection_id='"+ds.Tables[table].Rows[E]["inspection_id"].ToString().Trim()+"'\t";
 					SqlDataReader drPList=Public.DataRd(sqlPunishListNo);
-					string PinspectionID="";
+					string AuditListNo="";
 					if(drPList.Read())
-						PinspectionID=drPList["List_No"].ToString().Trim();
+						AuditListNo=drPList["List_No"].ToString().Trim();
 					drPList.Close();
 
 					#region 日期格式轉換
@@ -1057,7 +1057,7 @@ namespace TEST4
 						"File_No, Keyin_Name, Keyin_Date, Update_date, Update_Name, NoList_Notes , Punish_Type_Notes, "+
 						"\t\t"+
 						"A_D_Date, DocNo ,inspection_id, penalty_id, EEMSIN) "+	
-						"\t\tValues('"+List_NoPun1+"','"+PinspectionID+"','"
+						"\t\tValues('"+List_NoPun1+"','"+AuditListNo+"','"
 						+CheckMonitors+"',\t\t\t"
 						+ERemarks2+",'"
 						+SPDate+"',\t\t\t'"
@@ -1098,7 +1098,7 @@ namespace TEST4
 							string N_Birthday=ds.Tables[table].Rows[E]["birthday"].ToString().Trim();
 							if(N_Birthday!="") 
 								N_Birthday=DateTime.Parse(N_Birthday).ToShortDateString();
-							sqlPunishCode=sqlPunishCode+
+							sqlPunish_NoListData=sqlPunish_NoListData+
 								"Insert Punish_NoListData (Punish_No, Org_Type, N_Name, "+
 								"N_Sex, N_ID, N_Birthday, N_Tel, N_Addr)"+
 								"\t\tValues ('"+List_NoPun1+"','"							
@@ -1120,7 +1120,7 @@ namespace TEST4
 							string NBirthday=ds.Tables[table].Rows[E]["deputy_birthday"].ToString().Trim();
 							if(NBirthday!="") 
 								NBirthday=DateTime.Parse(NBirthday).ToShortDateString();
-							sqlPunishCode=sqlPunishCode+
+							sqlPunish_NoListData=sqlPunish_NoListData+
 								"Insert Punish_NoListData (Punish_No, Org_Type, Org_Name, Org_Tel, Org_Addr,"+
 								"\t\t"+
 								"Boss_Name, Boss_Sex, Boss_ID, Boss_Birthday)"+
@@ -1140,7 +1140,7 @@ namespace TEST4
 					}
 
 					//APP全部Insert資料串連
-					str_PunList=AddSave+sqlRel+sqlPunishCode;
+					str_PunList=AddSave+sqlRel+sqlPunish_NoListData;
 					Label1.Text+=Server.HtmlEncode(str_PunList)+"<BR>";
 					//將資料新增至App DataBase中
 					cn_APP.Open();
