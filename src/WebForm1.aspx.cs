@@ -191,7 +191,7 @@ namespace TEST4
 
 			#region 日期格式轉換
 			Label1.Text="";
-			int ATYear =int.Parse(DateTime.Now.Year.ToString())-1911;
+			int ATYear =DateTime.Now.Year-1911;
 			string CYear =("000"+ATYear.ToString());
 				CYear=CYear.Substring(CYear.Length-3,3);				//年度
 			#endregion
@@ -314,7 +314,7 @@ namespace TEST4
 						sqlAuditList_No="0001";
 						if(str_CtrList!=null && str_CtrList!="")
 						{
-							int P=int.Parse(str_CtrList.ToString().Trim())+1;
+							int P=int.Parse(str_CtrList)+1;
 							sqlAuditList_No="0000"+P.ToString();
 							sqlAuditList_Num="0000"+P.ToString();
 							List_NoAudit1=City+"11"+CYear+sqlAuditList_No.Substring(sqlAuditList_No.Length-4,4);
@@ -804,8 +804,8 @@ namespace TEST4
 					cn_APP.Open();
 					try
 					{
-						dbCmd.Connection=(SqlConnection)cn_APP;
-						dbCmd.CommandText=(string)str_CtrList;
+						dbCmd.Connection=cn_APP;
+						dbCmd.CommandText=str_CtrList;
 						dbCmd.ExecuteNonQuery();
 					}
 					finally { cn_APP.Close(); }
@@ -860,7 +860,7 @@ namespace TEST4
 			#region Convert Date
 			//為建制板頭號所需數值
 			Label1.Text="";
-			int ATYear =int.Parse(DateTime.Now.Year.ToString())-1911;
+			int ATYear =DateTime.Now.Year-1911;
 			string CYear =("000"+ATYear.ToString());
 					CYear=CYear.Substring(CYear.Length-3,3);
 
@@ -962,7 +962,7 @@ namespace TEST4
 						string sqlPunListNo="00001";
 						if(str_PunishList!=null && str_PunishList!="")
 						{
-							int P=int.Parse(str_PunishList.ToString().Trim())+1;
+							int P=int.Parse(str_PunishList)+1;
 							sqlPunListNo="0000"+P.ToString();
 							sqlPunListNo=sqlPunListNo.Substring(sqlPunListNo.Length-5,5);
 							List_NoPun1=City+"2"+CYear+sqlPunListNo.Substring(sqlPunListNo.Length-5,5);
@@ -1022,7 +1022,7 @@ namespace TEST4
 							ENewState0602=ds.Tables[table].Rows[E]["penalty_plaw"].ToString().Trim();
 						if(ENewState0602!="")
 						{
-							string[] ArrayLaw=ENewState0602.Split("第"[0]);
+							string[] ArrayLaw=ENewState0602.Split('第');
 							if(ArrayLaw.Length>1)
 							{
 								ENewState0602=string.Join("",ArrayLaw,1,ArrayLaw.Length-1);
@@ -1146,8 +1146,8 @@ namespace TEST4
 					cn_APP.Open();
 					try
 					{
-						dbCmd.Connection=(SqlConnection)cn_APP;
-						dbCmd.CommandText=(string)str_PunList;
+						dbCmd.Connection=cn_APP;
+						dbCmd.CommandText=str_PunList;
 						dbCmd.ExecuteNonQuery();
 					}
 					finally { cn_APP.Close(); }
@@ -1322,7 +1322,7 @@ namespace TEST4
 		//返回
 		private void Button10_Click(object sender, System.EventArgs e)
 		{
-			Response.Redirect("AP.aspx");;		
+			Response.Redirect("AP.aspx");		
 		}
 
 		private void Button11_Click(object sender, System.EventArgs e)

@@ -62,7 +62,7 @@ namespace TEST4
             string TabName = "Toxic";
             string RList_No = "";
 
-            string List_Year = (int.Parse(System.DateTime.Now.Year.ToString()) - 1911).ToString();
+            string List_Year = (DateTime.Now.Year - 1911).ToString();
             List_Year = "000" + List_Year;
             List_Year = List_Year.Substring(List_Year.Length - 3, 3);
 
@@ -88,7 +88,7 @@ namespace TEST4
                 SQLString = "Select * From Audit1 A " + WhereStr + " ";
                 DEL_SQLStr = ""; Msg = "";
                 rd = Public.DataRd(SQLString);
-                if (rd.Read() == true)
+                if (rd.Read())
                 {
                     List_No = SqlText(rd["List_No"].ToString().Trim());
                     DEL_SQLStr = "\tInsert Into Audit1_m (" +
@@ -142,14 +142,14 @@ namespace TEST4
                         " List_Year='" + List_Year + "' and List_Type='1'" + "\t";
                         SqlDataReader rd1 = Public.DataRd(SQLString);
                         Max_Num = "";
-                        if (rd1.Read() == true)
+                        if (rd1.Read())
                         { Max_Num = rd1["Max_Num"].ToString().Trim(); }
                         rd1.Close();
                         List_Num = "000" + "01";
                         string ListNum_For_Insert = "0001";
                         if (Max_Num != null && Max_Num != "")
                         {
-                            Max_Num = (int.Parse(Max_Num.ToString().Trim()) + 1).ToString();
+                            Max_Num = (int.Parse(Max_Num) + 1).ToString();
                             ListNum_For_Insert = "0000" + Max_Num;
                             List_Num = "0000" + Max_Num;
 
@@ -497,7 +497,7 @@ namespace TEST4
                                     CaseTime0 = DateTime.Parse(CaseTime0).ToShortDateString();
 
                                 N_SQLStr = N_SQLStr + "Insert Audit_NoListData (List_No, N_Name, N_Sex, N_ID, N_Birthday, N_Tel, N_Addr, EEMSIN)" +
-                                    "\t\tValues ('" + List_No.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(Sex.Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["idno"].ToString().Trim()) + "',\t\t\t\t'" + CaseTime0.Trim() + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["r_address"].ToString().Trim()) + "','1'\t)";;
+                                    "\t\tValues ('" + List_No.Trim() + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["name"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(Sex.Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["idno"].ToString().Trim()) + "',\t\t\t\t'" + CaseTime0.Trim() + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["tel"].ToString().Trim()) + "',\t\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["r_address"].ToString().Trim()) + "','1'\t)";
                                 #endregion
                                 break;
 
@@ -553,7 +553,7 @@ namespace TEST4
           
             string TabName = "penalty";
 
-            string List_Year = (int.Parse(System.DateTime.Now.Year.ToString()) - 1911).ToString();
+            string List_Year = (DateTime.Now.Year - 1911).ToString();
             List_Year = "000" + List_Year;
             List_Year = List_Year.Substring(List_Year.Length - 3, 3);
 
@@ -578,7 +578,7 @@ namespace TEST4
                 SQLString = "Select * From Punish1 A " + WhereStr + " ";
                 SQLString2 = ""; SQLString_1 = ""; Msg = "";
                 SqlDataReader rd = Public.DataRd(SQLString);
-                if (rd.Read() == true)
+                if (rd.Read())
                 {
                     Punish_No = SqlText(rd["Punish_No"].ToString().Trim());
                     SQLString2 = "\tInsert Into Punish1_m (" +
@@ -622,13 +622,13 @@ namespace TEST4
                                 " List_Year='" + List_Year + "' and List_Type='2'" + "\t";
                         SqlDataReader rd2 = Public.DataRd(SQLString);
                         Max_Num = "";
-                        if (rd2.Read() == true)
+                        if (rd2.Read())
                         { Max_Num = rd2["Max_Num"].ToString().Trim(); }
                         rd2.Close();
                         List_Num = "000" + "01";
                         if (Max_Num != null && Max_Num != "")
                         {
-                            Max_Num = (int.Parse(Max_Num.ToString().Trim()) + 1).ToString();
+                            Max_Num = (int.Parse(Max_Num) + 1).ToString();
                             List_Num = "0000" + Max_Num;
                             List_Num = List_Num.Substring(List_Num.Length - 5, 5);
                             Punish_No = RList_No + "2" + List_Year + List_Num.Substring(List_Num.Length - 5, 5);
@@ -645,7 +645,7 @@ namespace TEST4
 						"\tWhere Inspection_id='" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_id"].ToString().Trim()) + "'" + "\t";
                     SqlDataReader rd1=Public.DataRd(sql);
                     string AuditListNo = "";
-                    if (rd1.Read() == true) AuditListNo = SqlText(rd1["List_No"].ToString().Trim());
+                    if (rd1.Read()) AuditListNo = SqlText(rd1["List_No"].ToString().Trim());
                     rd1.Close();
 
                     #region 日期
@@ -687,8 +687,8 @@ namespace TEST4
                                     LawRef = LawText.IndexOf(LawCond[k]);
                                     if (LawRef > -1)
                                     {
-                                        LawNo +=((LawText.Substring(0, LawRef)));
-                                        LawText= (LawText.Remove(0, LawRef + 1));
+                                        LawNo += LawText.Substring(0, LawRef);
+                                        LawText = LawText.Remove(0, LawRef + 1);
                                         
                                     }
                                     if (k != 2) LawNo += ";"; 
@@ -833,7 +833,7 @@ namespace TEST4
         {
             string SQLStr = "\tSelect toxic_no From c_toxic Where cname = '" + SqlText(ToxCname) + "'\t";
             SqlDataReader rd = Public.DataRd(SQLStr);
-            if (rd.Read() == true)
+            if (rd.Read())
                 ToxCname = rd["toxic_no"].ToString();
             else
                 ToxCname = "";
