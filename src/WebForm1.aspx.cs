@@ -186,7 +186,7 @@ namespace TEST4
 			eemsWeb.TranToxic ws2=new eemsWeb.TranToxic();
 			DataSet ds= ws2.TranDataByDate("YOUR_ACCOUNT_ID","YOUR_PASSWORD",DateTime.Parse(ST),DateTime.Parse(ET),out EStrMsg);
 			string table="Toxic";	//eemsTable
-			string sqlRel="",ERemarks="";
+			string sqlRel="";
 			#endregion
 
 			#region 日期格式轉換
@@ -295,7 +295,7 @@ namespace TEST4
 				if(department_id_1!="99") 
 				{ 
 					string sqlAuditList_Num="";						//板頭號Addnew Value
-					string sqlAuditList_No,sqlAuditNoListDate;		//板頭號相關Variables					
+					string sqlAuditList_No;		//板頭號相關Variables					
 					//判斷稽查秉內相同年度，相同type是否存有資料。注意:年度以eems為主且為3碼格式
 					if(List_NoAudit1=="")
 					{
@@ -323,14 +323,10 @@ namespace TEST4
 						else
 							List_NoAudit1=City+"11"+CYear+sqlAuditList_No;
 					
-						sqlAuditNoListDate="Insert Audit_List Values('"+City+"','"+CYear+
+						AddSave="Insert Audit_List Values('"+City+"','"+CYear+		//新建表頭號
 							"','"+sqlAuditList_Num+"','1')";
-						AddSave=sqlAuditNoListDate;		//新建表頭號
 					}
 								
-					//取得eems案類
-					ERemarks=ds.Tables[table].Rows[E]["control_id"].ToString().Trim();
-
 					#region 資料格式轉換
 					//稽查手段
 					string State010=""
@@ -942,7 +938,6 @@ namespace TEST4
 				//非99分局時，進行板頭號產生及新Punish1
 				if(department_id_1!="99")
 				{
-					string sqlPunishNoListDate="";				//板頭號Addnew Value
 					string sqlPunish_NoListData="";
 					//判斷稽查秉內相同年度，相同type是否存有資料。注意:年度以eems為主且為3碼格式
 					if(List_NoPun1=="")
@@ -970,9 +965,8 @@ namespace TEST4
 						else
 							List_NoPun1=City+"2"+CYear+sqlPunListNo.Substring(sqlPunListNo.Length-5,5);
 						
-						sqlPunishNoListDate="Insert Audit_List Values('"+City+"','"+CYear+
+						AddSave="Insert Audit_List Values('"+City+"','"+CYear+		//新建表頭號
 							"','"+sqlPunListNo+"','2')";
-						AddSave=sqlPunishNoListDate;		//新建表頭號
 					}
 					
 					//查出稽查秉文號Code
@@ -1357,9 +1351,6 @@ namespace TEST4
 			for(int E=0;E<ds.Tables[table].Rows.Count;E++)
 			{
 				EscapeRow(ds.Tables[table].Rows[E]);
-				string Save="";
-				string str1="";
-				string str2="";
 
 				#region 變數宣告
 				string[] Colum={"department_id"
@@ -1439,14 +1430,12 @@ namespace TEST4
 					
 
 
-					str1=EStrD;
 					#endregion
 
 
 
 
-				Save=str1+str2+Save;						//To Cal Label
-				Label1.Text+=Server.HtmlEncode(Save)+"<BR>";
+				Label1.Text+=Server.HtmlEncode(EStrD)+"<BR>";
 					
 			}
 			

@@ -26,8 +26,8 @@ namespace TEST4
             string st = System.DateTime.Today.AddDays(-1).ToString();
             string et = System.DateTime.Today.AddDays(-1).ToString();
   
-            saveAudit1(st, st);
-            savePunish1(st, st);
+            saveAudit1(st, et);
+            savePunish1(st, et);
             
 		}
 
@@ -131,7 +131,7 @@ namespace TEST4
 
                 if (tt1.Tables[TabName].Rows[i]["department_id"].ToString().Trim() != "99")
                 {
-                    string N_SQLStr = "", List_Num, Max_Num, Control_No, Illegal = "", State0701 = "", Sex, State010, NewState010, LastState010,
+                    string N_SQLStr = "", List_Num, Max_Num, Illegal = "", State0701 = "", Sex, State010, NewState010, LastState010,
                         CaseTime0, Keyin_Date = "", Update_Date = "", State1400 = "", Audit_Status = "", Inspection = "", Sample_State = "",
                         State1005 = "", State1103 = "", State0301, State0301Other, State0301Mark, Toxic_No;
                     if (List_No == "")
@@ -165,8 +165,6 @@ namespace TEST4
                             + "','" + List_Year + "','" + List_Num + "','1')";
                     }
 
-
-                    Control_No = tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim();
 
                     #region 稽查手段
                     Illegal = ""; State010 = ""; NewState010 = ""; LastState010 = "";
@@ -559,7 +557,7 @@ namespace TEST4
 
             #region for
             string Punish_No, SQLString, WhereStr, SQLString2, SQLString_1, Max_Num,
-                 List_Num, IDate, IDeadLineDate, Limit_Date, Keyin_Date, Update_Date, A_D_Date, Check_Type, DocString;
+                 List_Num, IDate, IDeadLineDate, Limit_Date, Keyin_Date, Update_Date, A_D_Date, Check_Type;
             string RList_No;
             for (int i = 0; i < tt1.Tables[TabName].Rows.Count; i++)
             {
@@ -661,8 +659,7 @@ namespace TEST4
                     if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() == "1") Check_Type = "3";//公私代收
                     else if (tt1.Tables[TabName].Rows[i]["control_id"].ToString().Trim() != "") Check_Type = "1";//'內控
                     else Check_Type = "2";
-                    string LawText, LawNo, StringCondition;
-                    char[] CharArray;
+                    string LawText, LawNo;
                     string[] LawParts;
                     string[] LawCond = { "條", "項", "款" };
                     int LawRef;
@@ -676,9 +673,7 @@ namespace TEST4
 
                         if (LawText != "")
                         {
-                            StringCondition = LawText;
-                            CharArray = new char[] { '第' };
-                            LawParts = StringCondition.Split(CharArray);
+                            LawParts = LawText.Split('第');
                             if (LawParts.Length > 1)
                             {
                                 LawText = string.Join("", LawParts, 1, LawParts.Length - 1);
@@ -704,7 +699,6 @@ namespace TEST4
                     "\t\tFact, Ill_Place, Punish_Money, Improve_Date, Punish_Type, Law1, Law2, Limit_Date, Place,  " +
                     "\t\tFile_No, Keyin_Name, Keyin_Date, Update_date, Update_Name, NoList_Notes , Punish_Type_Notes, " +
                     "\t\tA_D_Date, DocNo ,inspection_id, penalty_id, EEMSIN) \t\tValues('" + Punish_No + "','" + AuditListNo + "','" + Check_Type + "',\t\t\t" + Org_No + ",'" + IDate + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_state"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["transgress_place"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_money"].ToString().Trim()) + "',\t\t\t'" + IDeadLineDate + "','11',\t\t\t'" + SqlText(Law[0]) + "','" + SqlText(Law[1]) + "',\t\t\t'" + Limit_Date + "',NULL,\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["creator_name"].ToString().Trim()) + "',\t\t\t'" + Keyin_Date + "','" + Update_Date + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["last_creator_name"].ToString().Trim()) + "',NULL,\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["gist_add"].ToString().Trim()) + "',\t\t\t'" + A_D_Date + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["document_no"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["inspection_id"].ToString().Trim()) + "',\t\t\t'" + SqlText(tt1.Tables[TabName].Rows[i]["penalty_id"].ToString().Trim()) + "',\t\t\t'1')";
-                    DocString = SQLString;
 
                     #region Punish_NoListData
                     if (Check_Type != "1")
@@ -756,7 +750,7 @@ namespace TEST4
                     }
                     #endregion
 
-                    SQLStr = SQLStr + SQLString_1 + DocString + N_SQLStr;
+                    SQLStr = SQLStr + SQLString_1 + SQLString + N_SQLStr;
                     cn_APP.Open();
                     try
                     {
