@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI;
